@@ -213,7 +213,7 @@ public class Bishop : MonoBehaviour
     /// </summary>
     public void GenerateValidMoves()
     {
-        foreach (var cell in ChessLevelGenerator.instance.cells)
+        foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
         {
             // Diagonal means both row and column differ by the same amount, so the piece's own
             // cell is excluded.
@@ -245,7 +245,7 @@ public class Bishop : MonoBehaviour
                 // (4,4), and any occupied one blocks the move.
                 for (int iCurrent = GetComponent<MoveObject>().myCell.i + iRegular; iCurrent != cell.i; iCurrent += iRegular)
                 {
-                    foreach (var celltest in ChessLevelGenerator.instance.cells)
+                    foreach (BoardCell celltest in ChessLevelGenerator.instance.cells)
                     {
                         if (celltest.i == iCurrent && celltest.j == jCurrent)
                         {
@@ -307,7 +307,7 @@ public class Bishop : MonoBehaviour
         int _toX = fromX + jRegular, _toY = fromY + iRegular;
         for(int i = _toY; i != toY; i += iRegular)
         {
-            foreach (var celltest in ChessLevelGenerator.instance.cells)
+            foreach (BoardCell celltest in ChessLevelGenerator.instance.cells)
             {
 
                 if (celltest.i == i && celltest.j == _toX)
