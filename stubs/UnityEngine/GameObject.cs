@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's GameObject: components, tag, transform, and Find over the live scene.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -65,6 +66,11 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component
         {
             return (T)GetComponent(typeof(T));
+        }
+
+        public T[] GetComponents<T>() where T : Component
+        {
+            return components.OfType<T>().ToArray();
         }
 
         public T GetComponentInChildren<T>() where T : Component
