@@ -108,11 +108,11 @@ public class Bishop : MonoBehaviour
                             Debug.Log("my king in check");
                         }
                     }
-                    // Puts tmpCell back to its saved type and object and points myCell at the
-                    // starting cell again.
+                    // Points myCell at the starting cell again, puts the bishop back on it and
+                    // tmpCell back to its saved type and object.
+                    GetComponent<MoveObject>().myCell = currentCellTmp;
                     GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
                     GetComponent<MoveObject>().myCell.cellObject = this.gameObject;
-                    GetComponent<MoveObject>().myCell = currentCellTmp;
                     tmpCell.SetCellType(cellType);
                     tmpCell.cellObject = tmpObj;
                     if (!isMyKingInCheck)

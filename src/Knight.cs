@@ -153,11 +153,11 @@ public class Knight : MonoBehaviour
                         }
                     }
 
-                    this.GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
-                    this.GetComponent<MoveObject>().myCell.cellObject = this.gameObject;
-
                     // From here myCell points back at the origin cell.
                     this.GetComponent<MoveObject>().myCell = dragOri;
+
+                    this.GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
+                    this.GetComponent<MoveObject>().myCell.cellObject = this.gameObject;
 
                     // The destination gets back its original type and occupant, so the capture
                     // test below sees the pre-move contents.

@@ -145,10 +145,10 @@ public class Pawn : MonoBehaviour
                         }
                     }
 
+                    this.GetComponent<MoveObject>().myCell = dragOri;
+
                     this.GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
                     this.GetComponent<MoveObject>().myCell.cellObject = this.gameObject;
-
-                    this.GetComponent<MoveObject>().myCell = dragOri;
 
                     // The destination's type and occupant are restored so the capture test below
                     // sees them.
