@@ -530,7 +530,8 @@ public class ChessLevelGenerator : MonoBehaviour
 
     /// <summary>
     /// Promotion: places a queen of the given color on the given cell's column at the far row.
-    /// Black goes to tile row 0 and white to tile row 7, so the board must have at least 8 rows.
+    /// The promoting player's own board shows its side at the bottom, so both colours go to tile
+    /// row 7, and the board must have at least 8 rows.
     /// Colors other than "black" or "white" spawn nothing.
     /// </summary>
     public void SpawnQueen(string _color, BoardCell boardCell)
@@ -538,9 +539,10 @@ public class ChessLevelGenerator : MonoBehaviour
         if (_color.Equals("black"))
         {
             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[10]);
-            // Only the column is taken from the cell. The row is fixed by color, not by
-            // boardCell.i, so this assumes the cell sits on that color's last rank in tile space.
-            pieceOnBoard.transform.position = Chessboard[boardCell.j, 0].transform.position;
+            // Only the column is taken from the cell. The row is the far row, not boardCell.i, so
+            // this assumes the cell sits on that color's last rank in tile space.
+            pieceOnBoard.transform.position = Chessboard[boardCell.j, 7].transform.position;
+            pieceOnBoard.GetComponent<MoveObject>().color = "black";
             pieceOnBoard.GetComponent<MoveObject>().myCell = boardCell;
             // The cell now points at the new queen. Removing the promoted pawn is left to the
             // caller.
@@ -553,6 +555,7 @@ public class ChessLevelGenerator : MonoBehaviour
         {
             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[11]);
             pieceOnBoard.transform.position = Chessboard[boardCell.j, 7].transform.position;
+            pieceOnBoard.GetComponent<MoveObject>().color = "white";
             pieceOnBoard.GetComponent<MoveObject>().myCell = boardCell;
             boardCell.cellObject = pieceOnBoard;
             pieceOnBoard.GetComponent<Queen>().SetPieceColor("white");

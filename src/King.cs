@@ -262,6 +262,7 @@ public class King : MonoBehaviour {
                         }
                         if (castledRight && !alreadyCastled)
                         {
+                            alreadyCastled = true;
                             Debug.Log("castled Right");
                             if (gameObject.tag.Equals("White"))
                             {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Advertisements;
 
 /// <summary>
 /// Keeps the first instance in the static field; any later instance leaves it unchanged.
@@ -27,6 +28,7 @@ public class UnityADSManager : MonoBehaviour
 
     public void ShowAdvertisement()
     {
-
+        Advertisement.Initialize(gameId, testMode);
+        Advertisement.Show(placementId);
     }
 }

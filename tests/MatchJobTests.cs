@@ -140,24 +140,62 @@ public class MatchJobTests : NetworkTest
         Assert.Equal(".", At(screen, "e8"));
     }
 
+    [Theory]
+    [InlineData("white")]
+    [InlineData("black")]
+    public void APawnOnTheFarRowBecomesAQueenThatCanBeDragged(string color)
+    {
+        bob = StartMatch(color);
+        // Each side sees its own pieces at the bottom; Bob's knight goes back and forth.
+        string[] knight = { "g8", "f6" };
+        int replies = 0;
+        void Idle()
+        {
+            Reply(knight[replies % 2], knight[(replies + 1) % 2], "Knight");
+            replies++;
+        }
+        if (color == "black")
+        {
+            Idle();
+        }
+        foreach (string step in new[] { "a2 a4", "a4 a5", "a5 a6", "a6 b7" })
+        {
+            Play(step.Substring(0, 2), step.Substring(3));
+            Idle();
+        }
+        Assert.Equal("Queen", Play("b7", "a8")["objType"]);
+        string queen = color[0] + "q";
+        string screen = host.Run("wait 1.2");
+        Assert.Equal(queen, At(screen, "a8"));
+        Idle();
+        Assert.Equal("Queen", Play("a8", "a7")["objType"]);
+        screen = Screen();
+        Assert.Equal(queen + "X", At(screen, "a7"));
+        Assert.Equal(".", At(screen, "a8"));
+    }
+
     [Fact]
-    public void APawnOnTheFarRowBecomesAQueenThatCanBeDragged()
+    public void AfterCastlingRightTheKingMovesAgainNormally()
     {
         bob = StartMatch("white");
-        Play("a2", "a4");
+        Play("d2", "d4");
         Reply("g8", "f6", "Knight");
-        Play("a4", "a5");
+        Play("b1", "c3");
         Reply("f6", "g8", "Knight");
-        Play("a5", "a6");
+        Play("c1", "f4");
         Reply("g8", "f6", "Knight");
-        Play("a6", "b7");
+        Play("d1", "d2");
         Reply("f6", "g8", "Knight");
-        Assert.Equal("Queen", Play("b7", "a8")["objType"]);
-        string screen = host.Run("wait 1.2");
-        Assert.Equal("wq", At(screen, "a8"));
+        Play("e1", "c1");
+        Assert.Equal("right", bob.Next("UPDATE_CASTLE", this)["direction"]);
+        Assert.Equal("wr", At(Screen(), "d1"));
         Reply("g8", "f6", "Knight");
-        Assert.Equal("Queen", Play("a8", "a7")["objType"]);
-        Assert.Equal("wq", At(Screen(), "a7"));
+        Assert.Equal("King", Play("c1", "b1")["objType"]);
+        Assert.DoesNotContain("UPDATE_CASTLE", bob.Pending());
+        string screen = Screen();
+        Assert.Equal("wk", At(screen, "b1"));
+        Assert.Equal("wr", At(screen, "d1"));
+        Assert.Equal(".", At(screen, "c1"));
     }
 
     [Fact]

@@ -99,4 +99,13 @@ public class OfflineJobTests : GameTest
         Assert.Contains("alertDialogText", host.Run("wait 3.8"));
         Assert.DoesNotContain("alertDialogText", host.Run("wait 0.3"));
     }
+
+    [Fact]
+    public void ShowAdvertisementShowsThePlacementThroughTheAdService()
+    {
+        StartGame();
+        host.Run("click UnityADSManager.ShowAdvertisement");
+        Assert.True(UnityEngine.Advertisements.Advertisement.isInitialized);
+        Assert.Equal("Banner", UnityEngine.Advertisements.Advertisement.lastShown);
+    }
 }
