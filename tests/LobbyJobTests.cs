@@ -74,7 +74,7 @@ public class LobbyJobTests : NetworkTest
     }
 
     [Fact]
-    public void InvitingAPlayerInAMatchIsAnsweredAlreadyPlaying()
+    public void InvitingAPlayerInAMatchOrGoneIsAnswered()
     {
         Join("Alice");
         Opponent bob = NewOpponent("Bob");
@@ -89,6 +89,14 @@ public class LobbyJobTests : NetworkTest
         Until(() => Screen().Contains("alertDialogText: USER IS ALREADY PLAYING!"), "the answer");
         Assert.True(NetworkManager2.instance.canSendInvite);
         Assert.Equal(string.Empty, NetworkManager2.instance.matchUsers["enemy"]);
+
+        Opponent dave = NewOpponent("Dave");
+        dave.Dispose();
+        Until(() => !GameObject.Find(dave.id), "Dave to leave");
+        host.Run("click NetworkManager2.SetCurrentInvetedUser " + dave.id);
+        host.Run("click NetworkManager2.EmitInvite");
+        Until(() => Screen().Contains("alertDialogText: USER LEFT THE SERVER!"), "the answer");
+        Assert.True(NetworkManager2.instance.canSendInvite);
     }
 
     [Fact]

@@ -204,9 +204,8 @@ public class MatchJobTests : NetworkTest
         bob = StartMatch("white");
         Play("e2", "e4");
         Reply("f7", "f6", "Pawn");
-        host.Run("drag d1 h5");
+        Assert.Contains("alertDialogText: Check !", host.Run("drag d1 h5"));
         bob.Next("UPDATE_CHECK", this);
-        Assert.Contains("alertDialogText: Check !", Screen());
         Assert.False(HUDCanvasManager.instance.alertGameOverDialog.enabled);
 
         host.Run("wait 4.1");

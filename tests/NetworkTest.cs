@@ -42,15 +42,17 @@ public abstract class NetworkTest : GameTest
         server.WaitForExit();
     }
 
-    /// <summary>Runs frames until the condition holds, as time passes for the network.</summary>
+    /// <summary>Runs frames in real time until the condition holds, for at most ten seconds.</summary>
     protected void Until(Func<bool> condition, string what)
     {
         bool met = false;
-        for (int i = 0; i < 1000 && !(met = condition()); i++)
+        host.realTime = true;
+        var clock = Stopwatch.StartNew();
+        while (!(met = condition()) && clock.Elapsed.TotalSeconds < 10)
         {
             host.Frame();
-            Thread.Sleep(5);
         }
+        host.realTime = false;
         Assert.True(met, "timed out waiting for " + what);
     }
 
