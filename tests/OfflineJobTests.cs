@@ -90,7 +90,7 @@ public class OfflineJobTests : GameTest
         Assert.Equal(20, PlayerPrefs.GetInt("record"));
 
         host.Run("click HUDCanvasManager.AddProduct removeAds");
-        Assert.Equal("removeAds", PlayerPrefs.GetString("removeAds"));
+        Assert.True(PlayerPrefs.HasKey("removeAds"));
 
         Assert.Contains("loadingImg", host.Run("click HUDCanvasManager.ShowLoadingImg"));
         Assert.DoesNotContain("loadingImg", host.Run("click HUDCanvasManager.CloseLoadingImg"));

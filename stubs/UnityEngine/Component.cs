@@ -16,7 +16,6 @@ namespace UnityEngine
         public string tag
         {
             get { return gameObject.tag; }
-            set { gameObject.tag = value; }
         }
 
         public override string name
@@ -28,11 +27,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>() where T : Component
-        {
-            return gameObject.GetComponentInChildren<T>();
         }
     }
 

@@ -12,10 +12,6 @@ namespace UnityEngine
         public Transform transform;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -24,11 +20,6 @@ namespace UnityEngine
             components.Add(transform);
             inScene = true;
             Engine.scene.Add(this);
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public T AddComponent<T>() where T : Component, new()

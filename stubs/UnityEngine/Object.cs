@@ -49,11 +49,6 @@ namespace UnityEngine
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         internal Object ShallowCopy()
         {
             return (Object)MemberwiseClone();

@@ -78,8 +78,7 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Portrait,
-        LandscapeLeft
+        Portrait
     }
 
     public static class Screen
@@ -192,11 +191,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             values[key] = value;
-        }
-
-        public static string GetString(string key)
-        {
-            return values.TryGetValue(key, out object v) && v is string s ? s : string.Empty;
         }
 
         public static void DeleteAll()
