@@ -105,7 +105,8 @@ public class Host
         gameManager.interstialDemo.enabled = false;
 
         var network = new GameObject("NetworkManager2");
-        network.AddComponent<NetworkManager2>();
+        // The battle time the dropdown's first option shows, until another is selected.
+        network.AddComponent<NetworkManager2>().battleTime = 3;
         network.AddComponent<SocketIOComponent>().url = url;
 
         ChessLevelGenerator generator = new GameObject("ChessLevelGenerator").AddComponent<ChessLevelGenerator>();
