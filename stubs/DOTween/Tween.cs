@@ -9,17 +9,16 @@ namespace DG.Tweening
     {
         public bool active = true;
         public bool playedOnce;
-        /// <summary>Time elapsed in the current loop.</summary>
+        /// <summary>Time elapsed in the one loop a tween plays here.</summary>
         public float position;
         internal float duration;
         internal int completedLoops;
-        internal int loops = 1;
         internal System.Action<float> setter;
         internal System.Action onStart;
 
         public bool IsComplete()
         {
-            return completedLoops >= loops;
+            return completedLoops >= 1;
         }
 
         public int CompletedLoops()
@@ -45,10 +44,6 @@ namespace DG.Tweening
             {
                 // Killed on completion, as DOTween does by default.
                 active = false;
-            }
-            else if (position >= duration)
-            {
-                position = 0;
             }
         }
     }
