@@ -263,7 +263,11 @@ public class Host
     /// <summary>The world position of a square as the screen labels it: a1 bottom-left, h8 top-right.</summary>
     public static Vector3 SquarePosition(string square)
     {
-        List<Vector3> tiles = Tiles();
+        return SquarePosition(square, Tiles());
+    }
+
+    static Vector3 SquarePosition(string square, List<Vector3> tiles)
+    {
         float minX = tiles.Min(p => p.x), minY = tiles.Min(p => p.y);
         float step = (tiles.Max(p => p.x) - minX) / 7;
         return new Vector3(minX + (square[0] - 'a') * step, minY + (square[1] - '1') * step, 0);
@@ -324,7 +328,7 @@ public class Host
                 screen.Append(' ').Append(row);
                 for (char column = 'a'; column <= 'h'; column++)
                 {
-                    screen.Append(' ').Append(Square(scene, SquarePosition(column.ToString() + row)).PadRight(5));
+                    screen.Append(' ').Append(Square(scene, SquarePosition(column.ToString() + row, tiles)).PadRight(5));
                 }
                 screen.AppendLine();
             }
