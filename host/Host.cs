@@ -186,8 +186,20 @@ public class Host
         }
     }
 
-    /// <summary>Runs one command line and returns the screen after it.</summary>
+    /// <summary>Runs one command line and returns the screen after it, or one line naming what went wrong.</summary>
     public string Run(string line)
+    {
+        try
+        {
+            return Command(line);
+        }
+        catch (Exception e)
+        {
+            return "could not do " + line.Trim() + ": " + e.GetBaseException().Message + "\n";
+        }
+    }
+
+    string Command(string line)
     {
         string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         string argument = words.Length > 1 ? words[1] : string.Empty;

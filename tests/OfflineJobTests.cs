@@ -30,6 +30,20 @@ public class OfflineJobTests : GameTest
     }
 
     [Fact]
+    public void ACommandThatFailsIsAnsweredInOneLineAndTheGameGoesOn()
+    {
+        StartGame();
+        Assert.Equal("could not do drag e2 e4: Sequence contains no elements\n", host.Run("drag e2 e4"));
+        Assert.StartsWith("could not do select two: ", host.Run("select two"));
+        Assert.StartsWith("could not do click HUDCanvasManager.OpenScreen x: ", host.Run("click HUDCanvasManager.OpenScreen x"));
+        // The script's own exception behind a button: no player yet to give up for.
+        Assert.Equal("could not do click HUDCanvasManager.Giveup: Object reference not set to an instance of an object.\n",
+            host.Run("click HUDCanvasManager.Giveup"));
+        Assert.Equal("canvases: pMainMenu\n", host.Run("look"));
+        Assert.StartsWith("canvases: pChooseGun\n", host.Run("click HUDCanvasManager.OpenScreen 1"));
+    }
+
+    [Fact]
     public void OpenScreenMovesBetweenTheScreensAndCreditsShowAndClose()
     {
         StartGame();
