@@ -123,7 +123,8 @@ public class ChessLevelGenerator : MonoBehaviour
         if (txtAssetPieses)
         {
             string levelText = txtAssetPieses.text;
-            string[] tmpLine = levelText.Split('\n');// split in lines
+            // Trailing line ends are dropped first, so a file ending in one gives no extra line.
+            string[] tmpLine = levelText.TrimEnd().Split('\n');// split in lines
             int currentNumber = 0;
 
             // The piece layout is read top line first. For the white player each line is mirrored

@@ -206,8 +206,8 @@ public class GameManager : MonoBehaviour {
 
 
     /// <summary>
-    /// Same display and countdown for clock 2, which runs while onCronometer is false. When minute2
-    /// drops below zero it simply stops; no timeout is reported from here.
+    /// Same display and countdown for clock 2, which runs while onCronometer is false. At 00:00 it
+    /// simply stops; no timeout is reported from here.
     /// </summary>
     public void RunCronometer3()
     {
@@ -270,10 +270,10 @@ public class GameManager : MonoBehaviour {
 
          if (!onCronometer)
          {
-             if (minute2 >= 0)
+             if (minute2 > 0 || second2 > 0)
                {
                 second2 -= Time.deltaTime;
-                if (second2 <= 0)
+                if (second2 <= 0 && minute2 > 0)
                 {
                     second2 = 59;
                     minute2--;

@@ -185,6 +185,8 @@ public class HUDCanvasManager : MonoBehaviour {
 
                 currentMenu = _current;
                 pMainMenu.enabled = true;
+                pOptions.enabled = false;
+                pChooseGun.enabled = false;
                 lobbyRoom.enabled = false;
                 break;
 
@@ -393,8 +395,9 @@ public class HUDCanvasManager : MonoBehaviour {
         alertDialogText.text = _message;
         alertDialogText.enabled = true;
 
-        // Each call starts its own four-second timer. An earlier timer can clear a newer message
-        // early.
+        // Each call starts its own four-second timer and stops the earlier one, so that one cannot
+        // clear the newer message early.
+        StopAllCoroutines();
         StartCoroutine(CloseAlertDialog());
     }
 

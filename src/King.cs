@@ -201,8 +201,9 @@ public class King : MonoBehaviour {
                     } else if (mindistanceTarget.GetCellType().Contains("BOARD_CELL_NONE"))
                     {
                         // castledLeft and castledRight were set by isValid while the search above
-                        // evaluated a two-column cell, not by which target was finally chosen.
-                        if(castledLeft && !alreadyCastled)
+                        // evaluated a two-column cell, not by which target was finally chosen, so
+                        // the chosen target's column is checked too.
+                        if(castledLeft && !alreadyCastled && mindistanceTarget.j - GetComponent<MoveObject>().myCell.j == 2)
                         {
                             alreadyCastled = true;
                             Debug.Log("castled Left");
@@ -218,8 +219,8 @@ public class King : MonoBehaviour {
                                         {
                                             if (target.i == 7 && target.j == 5)
                                             {
-                                                // Assumes a piece stands on the corner cell; an
-                                                // empty corner throws here.
+                                                // isValid accepted the move only with a rook of
+                                                // this side on the corner cell.
                                                 cell.cellObject.transform.position = target.cellPostion;
                                                 cell.SetCellType("BOARD_CELL_NONE");
                                                 target.SetCellType("BOARD_CELL_BLUE");
@@ -260,7 +261,7 @@ public class King : MonoBehaviour {
                             }
                             castled = false;
                         }
-                        if (castledRight && !alreadyCastled)
+                        if (castledRight && !alreadyCastled && GetComponent<MoveObject>().myCell.j - mindistanceTarget.j == 2)
                         {
                             alreadyCastled = true;
                             Debug.Log("castled Right");
@@ -416,8 +417,6 @@ public class King : MonoBehaviour {
     /// </summary>
     public bool isCheck()
     {
-        // Cleared on every call; isCheckMate2 reads it right after calling this.
-        directAttack = false;
         bool isCheck = false;
         foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
         {
@@ -461,6 +460,9 @@ public class King : MonoBehaviour {
             }
             return false;
         }
+        // Set once this king is found attacked, and kept: the trials of isCheckMate2 read it after
+        // their own calls have found no check.
+        directAttack = true;
         return true;
     }
 
@@ -468,14 +470,17 @@ public class King : MonoBehaviour {
     /// Called on the king of the side being tested, so gameObject.tag here is that side and the
     /// other tag marks the attackers. It returns false at the first way out it finds: the king
     /// steps to a square no enemy piece reaches; a piece of its side moves so that isCheck reports
-    /// no check while directAttack is set; or a piece of its side can reach an empty square that an
-    /// enemy bishop, rook or queen flagged onAttack also reaches. Every trial change to a cell is
-    /// undone before the next one.
+    /// no check while directAttack is set; or a piece of its side can reach an empty square on the
+    /// line from an enemy bishop, rook or queen flagged onAttack to the king. Every trial change to
+    /// a cell is undone before the next one.
     /// </summary>
     public bool isCheckMate2()
     {
         // Stage one: squares the king itself can reach. Unless myMove is set, isValid accepts only
-        // squares within one step.
+        // squares within one step. The king's own square is emptied meanwhile, so it blocks no
+        // line to a square behind it.
+        GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_NONE");
+        GetComponent<MoveObject>().myCell.cellObject = null;
         foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
         {
             if(isValid(GetComponent<MoveObject>().myCell.j, GetComponent<MoveObject>().myCell.i, cell.j, cell.i))
@@ -527,6 +532,8 @@ public class King : MonoBehaviour {
                     {
                         cell.SetCellType(tmpCellType);
                         cell.cellObject = null;
+                        GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
+                        GetComponent<MoveObject>().myCell.cellObject = gameObject;
                         return false;
                     }
                     Debug.Log("king: " + tag + "cant move to i:" + cell.i + " j: " + cell.j);
@@ -579,6 +586,8 @@ public class King : MonoBehaviour {
                     {
                         cell.SetCellType(tmpCellType);
                         cell.cellObject = tmpCellObject;
+                        GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
+                        GetComponent<MoveObject>().myCell.cellObject = gameObject;
                         return false;
                     }
                     cell.SetCellType(tmpCellType);
@@ -586,6 +595,8 @@ public class King : MonoBehaviour {
                 }
             }
         }
+        GetComponent<MoveObject>().myCell.SetCellType("BOARD_CELL_BLUE");
+        GetComponent<MoveObject>().myCell.cellObject = gameObject;
         Debug.Log("king cant get out of position");
         // Stage two: every piece of this side tries each square its isValid accepts, empty or
         // enemy-held, and isCheck is asked whether the king is still attacked.
@@ -614,7 +625,7 @@ public class King : MonoBehaviour {
                                     target.cellObject = null;
                                     Debug.Log("bishop in j: " + target.j + " i: " + target.i);
                                     // A move that removes the check counts as a way out only when
-                                    // directAttack is set; isCheck clears it on entry.
+                                    // directAttack is set; the isCheck that found the check set it.
                                     if(directAttack)
                                     {
                                         return false;
@@ -648,7 +659,9 @@ public class King : MonoBehaviour {
                         }
                     }
                 }
-                if (cell.cellObject.GetComponent<King>() != null)
+                // The king itself is left out, as in stage three: isCheck would still test its
+                // own square, and its escapes were covered in stage one.
+                if (cell.cellObject.GetComponent<King>() != null && !cell.cellObject.Equals(gameObject))
                 {
                     //king
                     foreach (BoardCell target in ChessLevelGenerator.instance.cells)
@@ -911,8 +924,9 @@ public class King : MonoBehaviour {
         }
         
 
-        // Stage three: for each enemy bishop, rook or queen flagged onAttack, an empty square it
-        // can reach that a piece of this side other than the king can also reach counts as a
+        // Stage three: for each enemy bishop, rook or queen flagged onAttack, an empty square on
+        // its line to the king (it reaches the square, and the king from there in the same
+        // direction) that a piece of this side other than the king can also reach counts as a
         // block.
         foreach (BoardCell attack in ChessLevelGenerator.instance.cells)
         {
@@ -927,7 +941,9 @@ public class King : MonoBehaviour {
                     Debug.Log("Bishop on attack");
                     foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                     {
-                        if (attack.cellObject.GetComponent<Bishop>().isValid(attack.j, attack.i, cell.j, cell.i) && cell.cellObject == null)
+                        if (attack.cellObject.GetComponent<Bishop>().isValid(attack.j, attack.i, cell.j, cell.i) && cell.cellObject == null &&
+                            attack.cellObject.GetComponent<Bishop>().isValid(cell.j, cell.i, GetComponent<MoveObject>().myCell.j, GetComponent<MoveObject>().myCell.i) &&
+                            (cell.i - attack.i) * (GetComponent<MoveObject>().myCell.j - cell.j) == (cell.j - attack.j) * (GetComponent<MoveObject>().myCell.i - cell.i))
                         {
                             Debug.Log("Current boardCell i: " + cell.i + " j" + cell.j);
                             //can atack here verify my pieces;
@@ -978,7 +994,9 @@ public class King : MonoBehaviour {
                 {
                     foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                     {
-                        if (attack.cellObject.GetComponent<Rook>().isValid(attack.j, attack.i, cell.j, cell.i) && cell.cellObject == null)
+                        if (attack.cellObject.GetComponent<Rook>().isValid(attack.j, attack.i, cell.j, cell.i) && cell.cellObject == null &&
+                            attack.cellObject.GetComponent<Rook>().isValid(cell.j, cell.i, GetComponent<MoveObject>().myCell.j, GetComponent<MoveObject>().myCell.i) &&
+                            (cell.i - attack.i) * (GetComponent<MoveObject>().myCell.j - cell.j) == (cell.j - attack.j) * (GetComponent<MoveObject>().myCell.i - cell.i))
                         {
                             //can atack here verify my pieces;
 
@@ -1018,7 +1036,9 @@ public class King : MonoBehaviour {
                 {
                     foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                     {
-                        if (attack.cellObject.GetComponent<Queen>().isValid(attack.j, attack.i, cell.j, cell.i) && cell.cellObject == null)
+                        if (attack.cellObject.GetComponent<Queen>().isValid(attack.j, attack.i, cell.j, cell.i) && cell.cellObject == null &&
+                            attack.cellObject.GetComponent<Queen>().isValid(cell.j, cell.i, GetComponent<MoveObject>().myCell.j, GetComponent<MoveObject>().myCell.i) &&
+                            (cell.i - attack.i) * (GetComponent<MoveObject>().myCell.j - cell.j) == (cell.j - attack.j) * (GetComponent<MoveObject>().myCell.i - cell.i))
                         {
                             //can atack here verify my pieces;
 
@@ -1072,8 +1092,10 @@ public class King : MonoBehaviour {
     {
         foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
         {
+            bool blocked = false;
             // While the king has not moved, a square two columns away on its own row is still
-            // considered; every other square beyond one step is skipped.
+            // considered, unless a piece stands between it and the corner; every other square
+            // beyond one step is skipped.
             if(Mathf.Abs(cell.i - GetComponent<MoveObject>().myCell.i) > 1 || Mathf.Abs(cell.j - GetComponent<MoveObject>().myCell.j) > 1)
             {
                 if (hasMoved)
@@ -1087,7 +1109,7 @@ public class King : MonoBehaviour {
                         if ((nCell.i == cell.i && nCell.j == GetComponent<MoveObject>().myCell.j + 1 && !nCell.GetCellType().Contains("BOARD_CELL_NONE")) ||
                             (nCell.i == cell.i && nCell.j == GetComponent<MoveObject>().myCell.j + 2 && !nCell.GetCellType().Contains("BOARD_CELL_NONE")))
                         {
-                            continue;
+                            blocked = true;
                         }
                     }
                 } else if (GetComponent<MoveObject>().myCell.j - cell.j == 2 && GetComponent<MoveObject>().myCell.i == cell.i)
@@ -1096,12 +1118,17 @@ public class King : MonoBehaviour {
                     foreach (BoardCell nCell in ChessLevelGenerator.instance.cells)
                     {
                         if ((nCell.i == cell.i && nCell.j == GetComponent<MoveObject>().myCell.j - 1 && !nCell.GetCellType().Contains("BOARD_CELL_NONE")) ||
-                            (nCell.i == cell.i && nCell.j == GetComponent<MoveObject>().myCell.j - 2 && !nCell.GetCellType().Contains("BOARD_CELL_NONE")))
+                            (nCell.i == cell.i && nCell.j == GetComponent<MoveObject>().myCell.j - 2 && !nCell.GetCellType().Contains("BOARD_CELL_NONE")) ||
+                            (nCell.i == cell.i && nCell.j == GetComponent<MoveObject>().myCell.j - 3 && !nCell.GetCellType().Contains("BOARD_CELL_NONE")))
                         {
-                            continue;
+                            blocked = true;
                         }
                     }
                 } else
+                {
+                    continue;
+                }
+                if (blocked)
                 {
                     continue;
                 }
@@ -1163,8 +1190,9 @@ public class King : MonoBehaviour {
     /// X is the column (j) and Y the row (i), as the callers pass them. Only distance is checked:
     /// any square within one step in both directions, including the starting square, is accepted
     /// whatever stands on it. A two-column move along the row is accepted only while hasMoved is
-    /// false and myMove is set. In that case it sets castled and castledLeft or castledRight as
-    /// side effects.
+    /// false and myMove is set, the squares between the king and the corner are empty and a rook
+    /// of this side stands on the corner. In that case it sets castled and castledLeft or
+    /// castledRight as side effects.
     /// </summary>
     public bool isValid(int fromX, int fromY, int toX, int toY)
     {
@@ -1183,9 +1211,11 @@ public class King : MonoBehaviour {
                 foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                 {
                     // For toX = fromX + 2 these are the square the king crosses and its
-                    // destination on that row; if either is not empty, the move is rejected.
+                    // destination on that row; if either is not empty, or no rook of this side
+                    // stands on the corner, the move is rejected.
                     if((cell.i == toY && cell.j == fromX + 1 && !cell.GetCellType().Contains("BOARD_CELL_NONE")) ||
-                        cell.i == toY && cell.j == fromX + 2 && !cell.GetCellType().Contains("BOARD_CELL_NONE"))
+                        cell.i == toY && cell.j == fromX + 2 && !cell.GetCellType().Contains("BOARD_CELL_NONE") ||
+                        cell.i == toY && cell.j == 7 && (cell.cellObject == null || cell.cellObject.GetComponent<Rook>() == null || !cell.cellObject.tag.Equals(gameObject.tag)))
                     {
                         castled = false;
                         return false;
@@ -1201,10 +1231,14 @@ public class King : MonoBehaviour {
             } else if (fromX - toX == 2 && fromY == toY && myMove)
             {
                 
+                // The three squares between the king and the corner must be empty, and a rook of
+                // this side must stand on the corner.
                 foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                 {
                     if ((cell.i == toY && cell.j == fromX - 1 && !cell.GetCellType().Contains("BOARD_CELL_NONE")) ||
-                        cell.i == toY && cell.j == fromX - 2 && !cell.GetCellType().Contains("BOARD_CELL_NONE"))
+                        cell.i == toY && cell.j == fromX - 2 && !cell.GetCellType().Contains("BOARD_CELL_NONE") ||
+                        cell.i == toY && cell.j == fromX - 3 && !cell.GetCellType().Contains("BOARD_CELL_NONE") ||
+                        cell.i == toY && cell.j == 0 && (cell.cellObject == null || cell.cellObject.GetComponent<Rook>() == null || !cell.cellObject.tag.Equals(gameObject.tag)))
                     {
                         castled = false;
                         return false;

@@ -220,11 +220,11 @@ public class NetworkManager2 : MonoBehaviour
     {
         Dictionary<string, string> invitation = pack.data.ToDictionary();
 
-        GameManager.instance.minute = int.Parse(invitation["battleTime"]);
-        GameManager.instance.minute2 = int.Parse(invitation["battleTime"]);
-
         if (myPlayer.id == invitation["player2_id"])
         {
+            GameManager.instance.minute = int.Parse(invitation["battleTime"]);
+            GameManager.instance.minute2 = int.Parse(invitation["battleTime"]);
+
             //display invitation to the player
             HUDCanvasManager.instance.hudReceivedInvite.enabled = true;
             HUDCanvasManager.instance.txtInvite.text = invitation["name"] + " calling  to you!";

@@ -290,10 +290,10 @@ public class Pawn : MonoBehaviour
     /// </summary>
     public void GenerateValidMoves()
     {
-        bool isValid = true;
-
         foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
         {
+            // Reset for every cell, so a blocked double step hides no other square.
+            bool isValid = true;
 
             // White moves toward lower i and black toward higher i, so rows behind the pawn are
             // skipped.

@@ -87,6 +87,14 @@ public class MatchJobTests : NetworkTest
         Assert.Equal("wr", At(screen, "h3"));
         Assert.Equal("wbi", At(screen, "c4"));
         Assert.Equal("wkn", At(screen, "f3"));
+
+        // The f2 pawn cannot step past its knight, but its capture on g3 is still shown.
+        Reply("b4", "g3", "Bishop");
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Host.SquarePosition("f2"));
+        Input.Press("Fire1");
+        Assert.Equal("bbi*", At(Screen(), "g3"));
+        Input.Release("Fire1");
+        Assert.Equal("wp", At(Screen(), "f2"));
     }
 
     [Fact]
@@ -174,8 +182,8 @@ public class MatchJobTests : NetworkTest
         Assert.Equal(".", At(screen, "a8"));
     }
 
-    [Fact]
-    public void AfterCastlingRightTheKingMovesAgainNormally()
+    /// <summary>Alice clears b1, c1 and d1 while Bob's knight goes back and forth.</summary>
+    void ClearTheQueenside()
     {
         bob = StartMatch("white");
         Play("d2", "d4");
@@ -186,6 +194,12 @@ public class MatchJobTests : NetworkTest
         Reply("g8", "f6", "Knight");
         Play("d1", "d2");
         Reply("f6", "g8", "Knight");
+    }
+
+    [Fact]
+    public void AfterCastlingRightTheKingMovesAgainNormally()
+    {
+        ClearTheQueenside();
         Play("e1", "c1");
         Assert.Equal("right", bob.Next("UPDATE_CASTLE", this)["direction"]);
         Assert.Equal("wr", At(Screen(), "d1"));
@@ -196,6 +210,25 @@ public class MatchJobTests : NetworkTest
         Assert.Equal("wk", At(screen, "b1"));
         Assert.Equal("wr", At(screen, "d1"));
         Assert.Equal(".", At(screen, "c1"));
+    }
+
+    [Fact]
+    public void AKingStepBesideTheCastlingSquareLeavesTheRook()
+    {
+        ClearTheQueenside();
+        // Dropped on d1 a little toward c1, so the castling square is weighed before d1 is taken.
+        Vector3 d1 = Host.SquarePosition("d1");
+        Input.mousePosition = Camera.main.WorldToScreenPoint(Host.SquarePosition("e1"));
+        Input.Press("Fire1");
+        host.Frame();
+        Input.mousePosition = Camera.main.WorldToScreenPoint(d1 + (Host.SquarePosition("c1") - d1) * 0.3f);
+        host.Frame();
+        Input.Release("Fire1");
+        Assert.Equal("King", bob.Next("UPDATE_CELL", this)["objType"]);
+        string screen = Screen();
+        Assert.Equal("wk", At(screen, "d1"));
+        Assert.Equal("wr", At(screen, "a1"));
+        Assert.DoesNotContain("UPDATE_CASTLE", bob.Pending());
     }
 
     [Fact]
@@ -238,6 +271,40 @@ public class MatchJobTests : NetworkTest
         Assert.Contains("alertGameOverText: Check Mate", screen);
         Assert.Contains("sound: victorySound", screen);
         Assert.Equal(Alice, bob.Next("HABILITE_INVITE", this)["player1_id"]);
+    }
+
+    [Fact]
+    public void ACheckThatTheQueenCanAnswerByTakingIsNoMate()
+    {
+        bob = StartMatch("white");
+        Play("b1", "c3");
+        Reply("a7", "a6", "Pawn");
+        Play("c3", "d5");
+        Reply("a6", "a5", "Pawn");
+        // The knight takes on c7 and checks the king hemmed in by its own pieces.
+        Assert.Contains("alertDialogText: Check !", host.Run("drag d5 c7"));
+        bob.Next("UPDATE_CHECK", this);
+        Assert.False(HUDCanvasManager.instance.alertGameOverDialog.enabled);
+    }
+
+    [Fact]
+    public void ABackRankMateIsFoundThoughTheKingsSquareHidesTheSquareBehindIt()
+    {
+        bob = StartMatch("white");
+        // Bob puts his king on g8 and takes away what could cover e8 and f8 or stand on h8.
+        Play("c2", "c3");
+        Reply("e8", "g8", "King");
+        Play("d1", "a4");
+        Reply("f8", "c8", "Bishop");
+        Play("h2", "h3");
+        Reply("h8", "a8", "Rook");
+        Play("h3", "h4");
+        Reply("d8", "b8", "Queen");
+        Play("a2", "a3");
+        Reply("d7", "d5", "Pawn");
+        host.Run("drag a4 e8");
+        Assert.Equal(Alice, bob.Next("UPDATE_CHECK_MATE", this)["player1_id"]);
+        Assert.Contains("alertGameOverText: Check Mate", Screen());
     }
 
     [Theory]

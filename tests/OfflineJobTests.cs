@@ -12,7 +12,7 @@ public class OfflineJobTests : GameTest
 
         host.Run("click HUDCanvasManager.OpenScreen 3");
         host.Run("wait 1.1");
-        Assert.Contains("pMainMenu", host.Run("key escape"));
+        Assert.StartsWith("canvases: pMainMenu\n", host.Run("key escape"));
         Assert.Equal(0, HUDCanvasManager.instance.currentMenu);
         Assert.False(Engine.quit);
 
@@ -21,7 +21,7 @@ public class OfflineJobTests : GameTest
         host.Run("key escape");
         Assert.Equal(1, HUDCanvasManager.instance.currentMenu);
         host.Run("wait 1.1");
-        host.Run("key escape");
+        Assert.StartsWith("canvases: pMainMenu\n", host.Run("key escape"));
         Assert.Equal(0, HUDCanvasManager.instance.currentMenu);
 
         host.Run("wait 1.1");

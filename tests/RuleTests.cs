@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -34,6 +36,25 @@ public class RuleTests : GameTest
         to.cellObject.GetComponent<MoveObject>().myCell = to;
         from.SetCellType("BOARD_CELL_NONE");
         from.cellObject = null;
+    }
+
+    [Fact]
+    public void APieceLayoutEndingInALineEndLoadsTheSameBoard()
+    {
+        string board = host.Run("look");
+        string file = Path.Combine(AppContext.BaseDirectory, "Resources", "chessPieses.txt");
+        string layout = File.ReadAllText(file);
+        ChessLevelGenerator.instance.DestroyLevel();
+        File.WriteAllText(file, layout + "\n");
+        try
+        {
+            ChessLevelGenerator.instance.LoadChessBoard();
+        }
+        finally
+        {
+            File.WriteAllText(file, layout);
+        }
+        Assert.Equal(board, host.Run("look"));
     }
 
     [Fact]
@@ -108,6 +129,17 @@ public class RuleTests : GameTest
         Assert.True(king.castledLeft);
         // isValid takes castling once per myMove, and never after the king has moved.
         Assert.False(king.isValid(4, 7, 6, 7));
+        // Not with the corner rook gone, nor over the knight beside the other rook.
+        Move(7, 7, 5, 7);
+        king.myMove = true;
+        Assert.False(king.isValid(4, 7, 6, 7));
+        Move(7, 3, 5, 3);
+        Move(7, 2, 5, 2);
+        king.myMove = true;
+        Assert.False(king.isValid(4, 7, 2, 7));
+        Move(7, 1, 5, 0);
+        Assert.True(king.isValid(4, 7, 2, 7));
+        Assert.True(king.castledRight);
         king.myMove = true;
         king.hasMoved = true;
         Assert.False(king.isValid(4, 7, 6, 7));

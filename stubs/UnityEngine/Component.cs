@@ -49,6 +49,11 @@ namespace UnityEngine
             }
             return coroutine;
         }
+
+        public void StopAllCoroutines()
+        {
+            routines.Clear();
+        }
     }
 
     public class Transform : Component
