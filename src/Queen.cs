@@ -174,10 +174,10 @@ public class Queen : MonoBehaviour
 
 	public void GenerateValidMoves(){
 		GenerateValidBishopMoves();
-		GenerateValidRockMoves ();
+		GenerateValidRookMoves ();
 	}
 
-	public void GenerateValidRockMoves(){
+	public void GenerateValidRookMoves(){
 		foreach (BoardCell cell in ChessLevelGenerator.instance.cells) {
 			// Keeps cells that share a row or column. The piece's own cell passes this test but is
 			// never highlighted, because its occupant has this piece's tag.
@@ -248,18 +248,17 @@ public class Queen : MonoBehaviour
 			int BoardMultiplierY;
 
 			if (gameObject.GetComponent<MoveObject> ().myCell.i < cell.i)
-				BoardMultiplierX = 1;
-			else
-				BoardMultiplierX = -1;
-
-			if (gameObject.GetComponent<MoveObject> ().myCell.j < cell.j)
 				BoardMultiplierY = 1;
 			else
 				BoardMultiplierY = -1;
 
-			// BoardMultiplierX steps i and BoardMultiplierY steps j. Because |di| equals |dj|, x
-			// reaches cell.j on the same step that y reaches cell.i.
-			for (int x = gameObject.GetComponent<MoveObject> ().myCell.j + BoardMultiplierY, y = gameObject.GetComponent<MoveObject> ().myCell.i + BoardMultiplierX; y != cell.i; x += BoardMultiplierY, y += BoardMultiplierX) {
+			if (gameObject.GetComponent<MoveObject> ().myCell.j < cell.j)
+				BoardMultiplierX = 1;
+			else
+				BoardMultiplierX = -1;
+
+			// Because |di| equals |dj|, x reaches cell.j on the same step that y reaches cell.i.
+			for (int x = gameObject.GetComponent<MoveObject> ().myCell.j + BoardMultiplierX, y = gameObject.GetComponent<MoveObject> ().myCell.i + BoardMultiplierY; y != cell.i; x += BoardMultiplierX, y += BoardMultiplierY) {
 				foreach (BoardCell cell2 in ChessLevelGenerator.instance.cells) {
 					if (cell2.i == y && cell2.j == x && !cell2.GetCellType().Contains("BOARD_CELL_NONE")) {
 						
@@ -293,16 +292,16 @@ public class Queen : MonoBehaviour
 		int BoardMultiplierX;
 		int BoardMultiplierY;
 		if (fromY < toY)
-			BoardMultiplierX = 1;
-		else
-			BoardMultiplierX = -1;
-
-		if (fromX < toX)
 			BoardMultiplierY = 1;
 		else
 			BoardMultiplierY = -1;
 
-		for (int x = fromX + BoardMultiplierY, y = fromY + BoardMultiplierX; y != toY; x += BoardMultiplierY, y += BoardMultiplierX) {
+		if (fromX < toX)
+			BoardMultiplierX = 1;
+		else
+			BoardMultiplierX = -1;
+
+		for (int x = fromX + BoardMultiplierX, y = fromY + BoardMultiplierY; y != toY; x += BoardMultiplierX, y += BoardMultiplierY) {
 			foreach (BoardCell cell2 in ChessLevelGenerator.instance.cells) {
 				if (cell2.i == y && cell2.j == x && !cell2.GetCellType().Contains("BOARD_CELL_NONE")) {
 					return false;
