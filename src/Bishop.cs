@@ -190,7 +190,7 @@ public class Bishop : MonoBehaviour
                 {
                     if (!cb.GetCellType().Equals("BOARD_CELL_NONE") && cb.cellObject.GetComponent<King>() != null && !cb.cellObject.tag.Equals(this.gameObject.tag) && cb.cellObject.GetComponent<King>().isCheck())
                     {
-                        if (cb.cellObject.GetComponent<King>().isCheckMate2())
+                        if (cb.cellObject.GetComponent<King>().isCheckMate())
                         {
                             Debug.Log("Check Mate!");
                             HUDCanvasManager.instance.ShowGameOver("victory", "Check Mate");

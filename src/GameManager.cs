@@ -99,8 +99,8 @@ public class GameManager : MonoBehaviour {
         // true runs clock 1, false runs clock 2.
         if (boardType == BoardType.BOARD_CHESS && onStartGame)
         {
+            RunCronometer1();
             RunCronometer2();
-            RunCronometer3();
         }
     }
 
@@ -118,7 +118,7 @@ public class GameManager : MonoBehaviour {
     /// it uses " : ". For example, minute 4 and second 7.6 show "04:07", and minute 12 and second 5
     /// show "12 : 05".
     /// </summary>
-    public void RunCronometer2()
+    public void RunCronometer1()
     {
 
         if (hour == 0)
@@ -209,7 +209,7 @@ public class GameManager : MonoBehaviour {
     /// Same display and countdown for clock 2, which runs while onCronometer is false. At 00:00 it
     /// simply stops; no timeout is reported from here.
     /// </summary>
-    public void RunCronometer3()
+    public void RunCronometer2()
     {
 
         if (hour2 == 0)

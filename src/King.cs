@@ -389,7 +389,7 @@ public class King : MonoBehaviour {
                         {
                             // Mate is tested only once check is established. A mate ends the game
                             // as a victory without sending the separate check event.
-                            if(cell.cellObject.GetComponent<King>().isCheckMate2())
+                            if(cell.cellObject.GetComponent<King>().isCheckMate())
                             {
                                 Debug.Log("Check Mate!");
                                 HUDCanvasManager.instance.ShowGameOver("victory", "Check Mate");
@@ -460,7 +460,7 @@ public class King : MonoBehaviour {
             }
             return false;
         }
-        // Set once this king is found attacked, and kept: the trials of isCheckMate2 read it after
+        // Set once this king is found attacked, and kept: the trials of isCheckMate read it after
         // their own calls have found no check.
         directAttack = true;
         return true;
@@ -474,7 +474,7 @@ public class King : MonoBehaviour {
     /// line from an enemy bishop, rook or queen flagged onAttack to the king. Every trial change to
     /// a cell is undone before the next one.
     /// </summary>
-    public bool isCheckMate2()
+    public bool isCheckMate()
     {
         // Stage one: squares the king itself can reach. Unless myMove is set, isValid accepts only
         // squares within one step. The king's own square is emptied meanwhile, so it blocks no

@@ -254,7 +254,7 @@ public class Knight : MonoBehaviour
                             {
                                 if (cell.cellObject.GetComponent<King>().isCheck())
                                 {
-                                    if (cell.cellObject.GetComponent<King>().isCheckMate2())
+                                    if (cell.cellObject.GetComponent<King>().isCheckMate())
                                     {
                                         Debug.Log("Check Mate!");
                                         // Checkmate ends the game locally as a victory. A plain

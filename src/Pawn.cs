@@ -238,7 +238,7 @@ public class Pawn : MonoBehaviour
                             {
                                 if (cell.cellObject.GetComponent<King>().isCheck())
                                 {
-                                    if (cell.cellObject.GetComponent<King>().isCheckMate2())
+                                    if (cell.cellObject.GetComponent<King>().isCheckMate())
                                     {
                                         Debug.Log("Check Mate!");
                                         HUDCanvasManager.instance.ShowGameOver("victory", "Check Mate");

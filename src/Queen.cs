@@ -153,7 +153,7 @@ public class Queen : MonoBehaviour
 				if (!cell.GetCellType ().Equals ("BOARD_CELL_NONE") && cell.cellObject.GetComponent<King>() != null && !cell.cellObject.tag.Equals(gameObject.tag) && 
 					cell.cellObject.GetComponent<King>().isCheck ()) {
 					// Both outcomes break, so at most one check or mate is reported per drop.
-					if (cell.cellObject.GetComponent<King> ().isCheckMate2 ()) {
+					if (cell.cellObject.GetComponent<King> ().isCheckMate ()) {
 						Debug.Log ("Check Mate!");
 						HUDCanvasManager.instance.ShowGameOver ("victory","Check Mate");
 						break;

@@ -149,7 +149,7 @@ public class Rook : MonoBehaviour
 				if (!cell.GetCellType().Equals("BOARD_CELL_NONE") &&  cell.cellObject.GetComponent<King>() != null && !cell.cellObject.tag.Equals(gameObject.tag) && 
 					cell.cellObject.GetComponent<King>().isCheck()) {
 					// Either outcome breaks, so at most one report is made per drop.
-					if (cell.cellObject.GetComponent<King> ().isCheckMate2 ()) {
+					if (cell.cellObject.GetComponent<King> ().isCheckMate ()) {
 						Debug.Log ("Check Mate!");
 						HUDCanvasManager.instance.ShowGameOver ("victory","Check Mate");
 						break;

@@ -165,11 +165,11 @@ public class RuleTests : GameTest
         GameManager clock = GameManager.instance;
         clock.minute = 4;
         clock.second = 7.6f;
-        clock.RunCronometer2();
+        clock.RunCronometer1();
         Assert.Equal("04:07", HUDCanvasManager.instance.txtChronometer1.text);
         clock.minute2 = 12;
         clock.second2 = 5;
-        clock.RunCronometer3();
+        clock.RunCronometer2();
         Assert.Equal("12 : 05", HUDCanvasManager.instance.txtChronometer2.text);
 
         clock.onCronometer = true;
@@ -177,9 +177,9 @@ public class RuleTests : GameTest
         clock.second = 0.01f;
         host.Frame();
         // A call shows the time, then ticks it.
-        clock.RunCronometer2();
+        clock.RunCronometer1();
         Assert.Equal(0, clock.minute);
-        clock.RunCronometer2();
+        clock.RunCronometer1();
         Assert.Equal("00:59", HUDCanvasManager.instance.txtChronometer1.text);
     }
 }
