@@ -49,10 +49,8 @@ public class Bishop : MonoBehaviour
                 GameManager.instance.draggingObj = false;
                 GetComponent<MoveObject>().onDragging = false;
                 // gerar uma predição para não permitir que o jogador crie um check
-                BoardCell boardCell = null;
                 BoardCell tmpCell = null;
                 mindistance = float.MaxValue;
-                float tcheckmax = float.MaxValue;
 
 
                 // Picks the legal cell nearest to where the piece was dropped.
@@ -74,13 +72,6 @@ public class Bishop : MonoBehaviour
                         {
                             mindistance = distance.sqrMagnitude;
                             tmpCell = currentCell;
-                        }
-                        else
-                        {
-                            if (mindistance < tcheckmax)
-                            {
-                                tcheckmax = mindistance;
-                            }
                         }
                     }
                 }

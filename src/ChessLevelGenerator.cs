@@ -72,11 +72,8 @@ public class ChessLevelGenerator : MonoBehaviour
         // that starts at positive coordinates.
         Camera.main.transform.Translate(new Vector3(Camera.main.orthographicSize * 0.97f * Camera.main.aspect, Camera.main.orthographicSize * Camera.main.aspect));
 
-        TextAsset txtAsset;
-        TextAsset txtAssetPieses;
-
-        txtAsset = (TextAsset)Resources.Load("chessBoard") as TextAsset;
-        txtAssetPieses = (TextAsset)Resources.Load("chessPieses") as TextAsset;
+        TextAsset txtAsset = Resources.Load("chessBoard") as TextAsset;
+        TextAsset txtAssetPieses = Resources.Load("chessPieses") as TextAsset;
 
         if (txtAsset)
         {
@@ -84,7 +81,6 @@ public class ChessLevelGenerator : MonoBehaviour
             // Lines are split on '\n' only, and tokens on single spaces, so the layout files must
             // use exactly one space between tokens.
             string[] tmpLine = levelText.Split('\n');// split in lines
-            int currentNumber = 0;
 
             for (int i = 0; i < tmpLine.Length; i++)
             {
@@ -111,7 +107,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         Chessboard[j, i] = tile;
                         boardList.Add(tile);
                     }
-                    currentNumber++;
                 }
             }
         }
@@ -125,7 +120,6 @@ public class ChessLevelGenerator : MonoBehaviour
             string levelText = txtAssetPieses.text;
             // Trailing line ends are dropped first, so a file ending in one gives no extra line.
             string[] tmpLine = levelText.TrimEnd().Split('\n');// split in lines
-            int currentNumber = 0;
 
             // The piece layout is read top line first. For the white player each line is mirrored
             // vertically onto the board, so the same file shows each side from its own end. The
@@ -158,7 +152,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("bp"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[0]);
-                            float tileS = piesesSpritesPref[0].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             // The piece's MoveObject and its cell are linked both ways: the cell
@@ -174,7 +167,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("wp"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[1]);
-                            float tileS = piesesSpritesPref[1].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -188,7 +180,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("bbi"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[2]);
-                            float tileS = piesesSpritesPref[2].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -202,7 +193,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("wbi"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[3]);
-                            float tileS = piesesSpritesPref[3].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -218,7 +208,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("bk"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[4]);
-                            float tileS = piesesSpritesPref[4].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -232,7 +221,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wk"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[5]);
-                            float tileS = piesesSpritesPref[5].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -247,7 +235,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("bkn"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[6]);
-                            float tileS = piesesSpritesPref[6].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -261,7 +248,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wkn"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[7]);
-                            float tileS = piesesSpritesPref[7].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -275,7 +261,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("br"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[8]);
-                            float tileS = piesesSpritesPref[8].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -289,7 +274,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wr"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[9]);
-                            float tileS = piesesSpritesPref[9].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -303,7 +287,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("bq"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[10]);
-                            float tileS = piesesSpritesPref[10].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -317,7 +300,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wq"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[11]);
-                            float tileS = piesesSpritesPref[11].transform.localScale.x;
                             int reverseIndex = tmpLine.Length - i - 1;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -329,7 +311,6 @@ public class ChessLevelGenerator : MonoBehaviour
                             cellObjects.Add(pieceOnBoard);
                         }
                         // This counts tokens but is never read.
-                        currentNumber++;
                     }
                 }
             }
@@ -353,7 +334,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("bp"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[0]);
-                            float tileS = piesesSpritesPref[0].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -367,7 +347,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("wp"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[1]);
-                            float tileS = piesesSpritesPref[1].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -381,7 +360,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("bbi"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[2]);
-                            float tileS = piesesSpritesPref[2].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -395,7 +373,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("wbi"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[3]);
-                            float tileS = piesesSpritesPref[3].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -409,7 +386,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("bk"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[4]);
-                            float tileS = piesesSpritesPref[4].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -423,7 +399,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wk"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[5]);
-                            float tileS = piesesSpritesPref[5].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -437,7 +412,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("bkn"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[6]);
-                            float tileS = piesesSpritesPref[6].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -451,7 +425,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wkn"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[7]);
-                            float tileS = piesesSpritesPref[7].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -465,7 +438,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Contains("br"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[8]);
-                            float tileS = piesesSpritesPref[8].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -479,7 +451,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wr"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[9]);
-                            float tileS = piesesSpritesPref[9].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -493,7 +464,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("bq"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[10]);
-                            float tileS = piesesSpritesPref[10].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "black";
@@ -507,7 +477,6 @@ public class ChessLevelGenerator : MonoBehaviour
                         if (numbersInLine[j].Equals("wq"))
                         {
                             GameObject pieceOnBoard = Instantiate(piesesSpritesPref[11]);
-                            float tileS = piesesSpritesPref[11].transform.localScale.x;
                             int reverseIndex = i;
                             pieceOnBoard.transform.position = Chessboard[j, reverseIndex].transform.position;
                             pieceOnBoard.GetComponent<MoveObject>().color = "white";
@@ -518,7 +487,6 @@ public class ChessLevelGenerator : MonoBehaviour
                             cells.Add(tmpCell);
                             cellObjects.Add(pieceOnBoard);
                         }
-                        currentNumber++;
                     }
                 }
             }

@@ -73,11 +73,8 @@ public class King : MonoBehaviour {
             ChessLevelGenerator.instance.DestroyChessSkins();
             GameManager.instance.draggingObj = false;
             gameObject.GetComponent<MoveObject>().onDragging = false;
-            BoardCell closestCell = null;
             BoardCell mindistanceTarget = null;
             mindistance = float.MaxValue;
-            float otherDistance = float.MaxValue;
-            Dictionary<string, string> nextBoard = new Dictionary<string, string>();
             foreach(BoardCell cell in ChessLevelGenerator.instance.cells)
             {
                 if(cell.cellObject != null)
@@ -106,9 +103,6 @@ public class King : MonoBehaviour {
                             // illegal cell does not hide a farther legal one.
                             mindistance = ((Vector2)(transform.position - new Vector3(cell.cellPostion.x, cell.cellPostion.y, 0))).sqrMagnitude;
                             mindistanceTarget = cell;
-                        } else if(mindistance < otherDistance)
-                        {
-                            otherDistance = mindistance;
                         }
                     }
                 }else if(cell.cellObject == null)
@@ -126,9 +120,6 @@ public class King : MonoBehaviour {
                         {
                             mindistance = ((Vector2)(transform.position - new Vector3(cell.cellPostion.x, cell.cellPostion.y, 0))).sqrMagnitude;
                             mindistanceTarget = cell;
-                        } else if (mindistance < otherDistance)
-                        {
-                            otherDistance = mindistance;
                         }
                     }
                 }

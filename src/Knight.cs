@@ -61,7 +61,6 @@ public class Knight : MonoBehaviour
 
                 // Reset so each release starts a fresh nearest-cell search.
                 mindistance = float.MaxValue;
-                float mindistance2 = float.MaxValue;
 
                 foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                 {
@@ -97,10 +96,6 @@ public class Knight : MonoBehaviour
                                 // as the nearest valid cell that is closer than the origin.
                                 mindistance = dist.sqrMagnitude;
                                 dragDest = cell;
-                            }
-                            else if (mindistance < mindistance2)
-                            {
-                                mindistance2 = mindistance;
                             }
                         }
 
@@ -227,8 +222,6 @@ public class Knight : MonoBehaviour
                 {
                     changeBoard = false;
                     Debug.Log("send knight to server");
-
-                    myInfo = new Dictionary<string, string>();
 
                     myInfo["objType"] = "Knight";
                     // The colour sent follows pieceColour, not the object's tag.

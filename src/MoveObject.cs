@@ -52,10 +52,7 @@ public class MoveObject : MonoBehaviour
         {
             if (Input.GetButton("Fire1") && NetworkManager2.instance.myPlayer.myTurn && this.color.Equals(NetworkManager2.instance.myPlayer.myColor))
             {
-                bool ok = true;
-
-                if (ok == true)
-                    Dragging();
+                Dragging();
             }
             else
             {
@@ -88,14 +85,10 @@ public class MoveObject : MonoBehaviour
 
         if (focusObj)
         {
-            bool ok = true;
             if (boardType == BoardType.BOARD_CHESS)
             {
-                if (ok == true)
-                {
-                    lastPosition = transform.position;
-                    transform.position = worldPoint;
-                }
+                lastPosition = transform.position;
+                transform.position = worldPoint;
             }
         }
     }

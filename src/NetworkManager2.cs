@@ -816,7 +816,6 @@ public class NetworkManager2 : MonoBehaviour
     private void OnUpdateCheckMate(SocketIOEvent pack)
     {
 
-        Dictionary<string, string> data = pack.data.ToDictionary();
 
         myPlayer.myTurn = false;
 
@@ -841,7 +840,6 @@ public class NetworkManager2 : MonoBehaviour
     private void OnUpdateCheck(SocketIOEvent pack)
     {
         Debug.Log("check");
-        Dictionary<string, string> data = pack.data.ToDictionary();
         //exibir na tela xeque
         HUDCanvasManager.instance.ShowAlertDialog("Check !");
 
@@ -869,7 +867,6 @@ public class NetworkManager2 : MonoBehaviour
     private void OnUpdateTimeOut(SocketIOEvent pack)
     {
         Debug.Log("game over");
-        Dictionary<string, string> data = pack.data.ToDictionary();
 
         
 
@@ -894,7 +891,6 @@ public class NetworkManager2 : MonoBehaviour
     private void OnUpdateGiveUp(SocketIOEvent pack)
     {
         Debug.Log("game over");
-        Dictionary<string, string> data = pack.data.ToDictionary();
 
         myPlayer.myTurn = false;
         HUDCanvasManager.instance.ShowGameOver("victory", "player give up");
@@ -1079,13 +1075,8 @@ public class NetworkManager2 : MonoBehaviour
     /// </summary>
     Vector3 JsonToVector3(string target)
     {
-        Vector3 temp;
-        string[] ssize;
+        string[] ssize = System.Text.RegularExpressions.Regex.Split(target, ",");
 
-        ssize = System.Text.RegularExpressions.Regex.Split(target, ",");
-
-        temp = new Vector3(float.Parse(ssize[0]), float.Parse(ssize[1]));
-
-        return temp;
+        return new Vector3(float.Parse(ssize[0]), float.Parse(ssize[1]));
     }
 }

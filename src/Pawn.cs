@@ -62,7 +62,6 @@ public class Pawn : MonoBehaviour
 
 
                 mindistance = float.MaxValue;
-                float mindistance2 = float.MaxValue;
 
                 foreach (BoardCell cell in ChessLevelGenerator.instance.cells)
                 {
@@ -94,10 +93,6 @@ public class Pawn : MonoBehaviour
                             {
                                 mindistance = dist.sqrMagnitude;
                                 dragDest = cell;
-                            }
-                            else if (mindistance < mindistance2)
-                            {
-                                mindistance2 = mindistance;
                             }
                         }
 
@@ -199,8 +194,6 @@ public class Pawn : MonoBehaviour
                 {
                     changeBoard = false;
                     Debug.Log("try to send info to server");
-
-                    myInfo = new Dictionary<string, string>();
 
                     // White advances toward row 0 and black toward row 7. Reaching the far row
                     // sends objType Queen, so the remote board gets a queen instead of a pawn.
